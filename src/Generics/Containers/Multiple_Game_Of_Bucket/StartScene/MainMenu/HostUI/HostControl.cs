@@ -3,6 +3,7 @@ using System.Linq;
 using TagLobby;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
+using PlayerPrefs = GamePrefs.PlayerPrefs;
 
 public class HostControl : MonoBehaviour
 {

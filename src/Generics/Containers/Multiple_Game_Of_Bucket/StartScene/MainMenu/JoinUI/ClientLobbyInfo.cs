@@ -1,0 +1,5 @@
+public class ClientLobbyInfo
+{
+    public string lobbyCode;
+    public string password;
+}
