@@ -7,6 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,6 +16,7 @@ using UnityEngine.UIElements;
 
 public class MenuScene
 {
+    static readonly JsonSerializerOptions assetReader = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
     public bool quit;
     readonly FrameContext context = new FrameContext();
 
@@ -35,10 +38,16 @@ public class MenuScene
         mainMenu.AddComponent<MainMenuUI>();
         mainMenu.AddComponent<MainMenuControl>();
 
+        GameObject host = AddScreen("HostUI");
+        Serialize(host.AddComponent<HostUI>(), "mainMenuUI", mainMenu.GetComponent<UIDocument>());
+        HostControl hostControl = host.AddComponent<HostControl>();
+        FieldInfo lobbyGameData = typeof(HostControl).GetField("lobbyGameData", BindingFlags.Instance | BindingFlags.NonPublic);
+        lobbyGameData.SetValue(hostControl, JsonSerializer.Deserialize(File.ReadAllText(Asset("LobbyGameData.json")), lobbyGameData.FieldType, assetReader));
+
         GameObject options = AddScreen("OptionsUI");
         options.AddComponent<OptionsUI>();
 
-        Serialize(sceneHandler, "menuScreens", new[] { mainMenu, options });
+        Serialize(sceneHandler, "menuScreens", new[] { mainMenu, host, options });
         handlerObject.SetActive(true);
         status.SetActive(true);
         mainMenu.SetActive(true);

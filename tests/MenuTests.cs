@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Unity.Services.Authentication;
 using Xunit;
 
@@ -10,13 +12,20 @@ using Xunit;
 // PlayerPrefs and lobby files.
 public class MenuTests
 {
+    readonly string lobbiesFile;
+
     public MenuTests()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
+        lobbiesFile = Path.Combine(folder, "lobbies.json");
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(folder, "prefs"));
-        Environment.SetEnvironmentVariable("LOBBIES_FILE", Path.Combine(folder, "lobbies.json"));
+        Environment.SetEnvironmentVariable("LOBBIES_FILE", lobbiesFile);
         AuthenticationService.RefuseSignIn = false;
     }
+
+    // The shown screens, the top one last.
+    static string Screens(MenuScene scene) =>
+        string.Join(" ", Regex.Matches(scene.Show(), @"^\[(\w+)\]", RegexOptions.Multiline).Select(match => match.Groups[1].Value));
 
     [Fact]
     public void SignInRefusedThenRetried()
@@ -37,13 +46,38 @@ public class MenuTests
     {
         MenuScene scene = new MenuScene();
         scene.Do("click Options_Btn");
-        Assert.Matches(@"\[MainMenuUI\][^\[]*\[OptionsUI\]", scene.Show());
+        Assert.Equal("ConnectionStatusUI MainMenuUI OptionsUI", Screens(scene));
         scene.Do("click Return_Btn");
-        Assert.DoesNotContain("[OptionsUI]", scene.Show());
+        Assert.Equal("ConnectionStatusUI MainMenuUI", Screens(scene));
         scene.Do("click Quit_Btn");
         Assert.True(scene.quit);
         scene.Do("click Host_Btn");
-        Assert.DoesNotContain("[MainMenuUI]", scene.Show());
+        Assert.Equal("ConnectionStatusUI HostUI", Screens(scene));
+        scene.Do("click Return_Btn");
+        Assert.Equal("ConnectionStatusUI MainMenuUI", Screens(scene));
+    }
+
+    [Fact]
+    public void HostCreatesTheLobbyOnlyWithValidValues()
+    {
+        MenuScene scene = new MenuScene();
+        scene.Do("click Host_Btn");
+        scene.Do("type GameName_TextField abc");
+        scene.Do("click StartHost_Btn");
+        Assert.Contains("Status_Label \"Lobby name must be between 4 and 20", scene.Show());
+        Assert.DoesNotContain("StartHost_Btn \"Start\" [disabled]", scene.Show());
+        Assert.False(File.Exists(lobbiesFile));
+
+        scene.Do("type GameMode_Dropdown Duel");
+        Assert.Contains("MaxPlayers_Dropdown = 2 of", scene.Show());
+        scene.Do("type MaxPlayers_Dropdown 8");
+        Assert.Contains("MaxPlayers_Dropdown = 2 of", scene.Show());
+        scene.Do("type GameName_TextField My lobby");
+        scene.Do("type Password_TextField secret12");
+        scene.Do("type PrivateGame_Toggle true");
+        scene.Do("click StartHost_Btn");
+        Assert.StartsWith("Scene: LobbyScene", scene.Show());
+        Assert.Matches("\"Name\":\"My lobby\".*\"MaxPlayers\":2,\"IsPrivate\":true.*\"Value\":\"Duel\".*\"Password\":\"secret12\"", File.ReadAllText(lobbiesFile));
     }
 
     [Fact]
