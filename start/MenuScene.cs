@@ -44,10 +44,19 @@ public class MenuScene
         FieldInfo lobbyGameData = typeof(HostControl).GetField("lobbyGameData", BindingFlags.Instance | BindingFlags.NonPublic);
         lobbyGameData.SetValue(hostControl, JsonSerializer.Deserialize(File.ReadAllText(Asset("LobbyGameData.json")), lobbyGameData.FieldType, assetReader));
 
+        GameObject join = AddScreen("JoinUI");
+        JoinUI_Extended joinUI = join.AddComponent<JoinUI_Extended>();
+        Serialize(joinUI, "mainMenuUI", mainMenu.GetComponent<UIDocument>());
+        Serialize(joinUI, "lobbyListEntryUXML", new VisualTreeAsset(Asset("LobbyListEntry.uxml")));
+        join.AddComponent<JoinControl>();
+
+        GameObject passwordPrompt = AddScreen("PasswordPrompt");
+        passwordPrompt.AddComponent<PasswordPromptUI>();
+
         GameObject options = AddScreen("OptionsUI");
         options.AddComponent<OptionsUI>();
 
-        Serialize(sceneHandler, "menuScreens", new[] { mainMenu, host, options });
+        Serialize(sceneHandler, "menuScreens", new[] { mainMenu, join, host, options, passwordPrompt });
         handlerObject.SetActive(true);
         status.SetActive(true);
         mainMenu.SetActive(true);

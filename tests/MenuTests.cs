@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Unity.Services.Authentication;
+using Unity.Services.Lobbies;
+using Unity.Services.Lobbies.Models;
+using UnityEngine;
 using Xunit;
 
 // The engine's state is static: one test at a time.
@@ -54,6 +58,9 @@ public class MenuTests
         scene.Do("click Host_Btn");
         Assert.Equal("ConnectionStatusUI HostUI", Screens(scene));
         scene.Do("click Return_Btn");
+        scene.Do("click Join_Btn");
+        Assert.Equal("ConnectionStatusUI JoinUI", Screens(scene));
+        scene.Do("click Return_Btn");
         Assert.Equal("ConnectionStatusUI MainMenuUI", Screens(scene));
     }
 
@@ -97,5 +104,57 @@ public class MenuTests
         scene.Do("click ResetToDefaults_Btn");
         Assert.StartsWith("Scene: StartScene, screen: 1920x1080 windowed", scene.Show());
         Assert.Contains("IsFullscreen = False", scene.Show());
+    }
+
+    // A lobby hosted by another player, through the lobby service.
+    static Lobby Hosted() => LobbyService.Instance.CreateLobbyAsync("Other lobby", 4, new CreateLobbyOptions { Password = "secret12" }).Result;
+
+    [Fact]
+    public void JoinByCodeNeedsTheLobbysPassword()
+    {
+        string code = Hosted().LobbyCode;
+        MenuScene scene = new MenuScene();
+        scene.Do("click Join_Btn");
+        Assert.Contains("DirectConnect_Btn \"Connect\" [disabled]", scene.Show());
+        scene.Do("type Lobbycode_TextField " + code);
+        scene.Do("type Password_TextField wrong password");
+        scene.Do("click DirectConnect_Btn");
+        Assert.Contains("Status_Label \"Incorrect password\"", scene.Show());
+        Assert.Contains("DirectConnect_Btn \"Connect\"\n", scene.Show());
+
+        scene.Do("type Password_TextField secret12");
+        scene.Do("click DirectConnect_Btn");
+        Assert.StartsWith("Scene: LobbyScene", scene.Show());
+    }
+
+    [Fact]
+    public void LobbyListJoinsThroughThePasswordPrompt()
+    {
+        Lobby lobby = Hosted();
+        MenuScene scene = new MenuScene();
+        scene.Do("click Join_Btn");
+        scene.Do("click Refresh_Btn");
+        scene.Do("click LobbyName 2");
+        Assert.Contains("- [highlighted]\n      LobbyName \"Lobby2\"", scene.Show());
+        scene.Do("click SelectedLobbyConnect_Btn");
+        Assert.Contains("Status_Label \"Lobby not found\"", scene.Show());
+        Assert.Contains("SelectedLobbyConnect_Btn \"Connect to selected\"\n", scene.Show());
+        scene.Do("click Matchmake_Btn");
+        Assert.Contains("Status_Label \"Matchmaking...\"", scene.Show());
+        Assert.Contains("SelectedLobbyConnect_Btn \"Connect to selected\" [disabled]", scene.Show());
+
+        GameObject.FindFirstObjectByType<JoinUI_Extended>().RefreshLobbies(new List<Lobby> { lobby });
+        scene.Do("click LobbyName 3");
+        scene.Do("click PlayerCount 3");
+        Assert.DoesNotContain("[highlighted]", scene.Show());
+        scene.Do("click LobbyCode 3");
+        scene.Do("click SelectedLobbyConnect_Btn");
+        scene.Do("click Return_Btn");
+        Assert.Equal("ConnectionStatusUI JoinUI", Screens(scene));
+        scene.Do("click SelectedLobbyConnect_Btn");
+        Assert.Equal("ConnectionStatusUI JoinUI PasswordPrompt", Screens(scene));
+        scene.Do("type Password_TextField secret12");
+        scene.Do("click Connect_Btn");
+        Assert.StartsWith("Scene: LobbyScene", scene.Show());
     }
 }

@@ -184,6 +184,21 @@ public class JoinUI_Extended : MonoBehaviour
         sceneHandler.SwapUI(mainMenuUI.name);
     }
 
+    public void DisableButtons()
+    {
+        directConnectButton.SetEnabled(false);
+        selectedLobbyConnectButton.SetEnabled(false);
+        returnButton.SetEnabled(false);
+    }
+
+    //Direct connect needs a lobby code, selected lobby connect a selected lobby
+    public void EnableButtons()
+    {
+        directConnectButton.SetEnabled(directConnectLobbyCode.text.Length > 0);
+        selectedLobbyConnectButton.SetEnabled(selectedOpenLobby != null);
+        returnButton.SetEnabled(true);
+    }
+
     public void SetMessageLabelText(string text)
     {
         displayMessageLabel.text = text;

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class JoinControl : MonoBehaviour
 {
-    JoinUI joinUI;
+    JoinUI_Extended joinUI;
     SceneHandler sceneHandler;
 
     void Awake()
     {
-        joinUI = GetComponent<JoinUI>();
+        joinUI = GetComponent<JoinUI_Extended>();
     }
 
     void OnEnable()
@@ -29,13 +29,13 @@ public class JoinControl : MonoBehaviour
         if (string.IsNullOrEmpty(displayMessage))
         {
             //Display success messages
-            joinUI.SetStatusLabelText("Lobby joined successfully");
+            joinUI.SetMessageLabelText("Lobby joined successfully");
             sceneHandler.LoadSceneByName(sceneHandler.lobbySceneName);
         }
         //Else, display failure messages
         else
         {
-            joinUI.SetStatusLabelText(displayMessage);
+            joinUI.SetMessageLabelText(displayMessage);
             joinUI.EnableButtons();
         }
     }
