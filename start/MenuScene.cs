@@ -41,7 +41,7 @@ public class MenuScene
         GameObject host = AddScreen("HostUI");
         Serialize(host.AddComponent<HostUI>(), "mainMenuUI", mainMenu.GetComponent<UIDocument>());
         HostControl hostControl = host.AddComponent<HostControl>();
-        FieldInfo lobbyGameData = typeof(HostControl).GetField("lobbyGameData", BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo lobbyGameData = SerializedField(hostControl, "lobbyGameData");
         lobbyGameData.SetValue(hostControl, JsonSerializer.Deserialize(File.ReadAllText(Asset("LobbyGameData.json")), lobbyGameData.FieldType, assetReader));
 
         GameObject join = AddScreen("JoinUI");
@@ -72,8 +72,9 @@ public class MenuScene
         return screen;
     }
 
-    static void Serialize(object component, string field, object value) =>
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+    static FieldInfo SerializedField(object component, string field) => component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+
+    static void Serialize(object component, string field, object value) => SerializedField(component, field).SetValue(component, value);
 
     public void Frames()
     {

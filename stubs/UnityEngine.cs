@@ -14,13 +14,13 @@ namespace UnityEngine
         public virtual string name { get; set; }
 
         public static T FindFirstObjectByType<T>() where T : Object =>
-            GameObject.scene.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<T>().FirstOrDefault();
+            GameObject.ActiveComponents().OfType<T>().FirstOrDefault();
     }
 
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
@@ -67,6 +67,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
+        internal static IEnumerable<Component> ActiveComponents() => scene.Where(o => o.activeSelf).SelectMany(o => o.components);
+
         public void SetActive(bool value)
         {
             if (activeSelf == value) return;
@@ -91,7 +93,7 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
-            foreach (MonoBehaviour behaviour in GameObject.scene.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList())
+            foreach (MonoBehaviour behaviour in GameObject.ActiveComponents().OfType<MonoBehaviour>().ToList())
             {
                 if (behaviour.started || !behaviour.gameObject.activeSelf) continue;
                 behaviour.started = true;
