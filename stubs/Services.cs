@@ -1,5 +1,5 @@
 // Stand-ins for Unity's sign-in (Authentication) and lobby (Lobbies) services, which can't be had here.
-// Sign-in is anonymous and always succeeds, unless a test's own call sets RefuseSignIn. Lobbies are kept
+// Sign-in is anonymous and always succeeds, unless a test's own call sets SignInError. Lobbies are kept
 // in the JSON file that LOBBIES_FILE names (by default in the temp folder), so two runs share them.
 using System;
 using System.Collections.Generic;
@@ -10,19 +10,22 @@ using System.Threading.Tasks;
 using Unity.Services.Authentication;
 using Unity.Services.Lobbies.Models;
 
+namespace Unity.Services.Core
+{
+    public class RequestFailedException(string message) : Exception(message);
+}
+
 namespace Unity.Services.Authentication
 {
-    public class AuthenticationException(string message) : Exception(message);
-
     public class AuthenticationService
     {
         public static AuthenticationService Instance { get; } = new();
-        public static bool RefuseSignIn;
+        public static Exception SignInError;
         public string PlayerId { get; private set; }
 
         public Task SignInAnonymouslyAsync()
         {
-            if (RefuseSignIn) return Task.FromException(new AuthenticationException("Sign-in refused"));
+            if (SignInError != null) return Task.FromException(SignInError);
             PlayerId ??= Guid.NewGuid().ToString("N");
             return Task.CompletedTask;
         }

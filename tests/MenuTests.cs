@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Unity.Services.Authentication;
+using Unity.Services.Core;
 using Unity.Services.Lobbies;
 using Unity.Services.Lobbies.Models;
 using UnityEngine;
@@ -24,7 +25,7 @@ public class MenuTests
         lobbiesFile = Path.Combine(folder, "lobbies.json");
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(folder, "prefs"));
         Environment.SetEnvironmentVariable("LOBBIES_FILE", lobbiesFile);
-        AuthenticationService.RefuseSignIn = false;
+        AuthenticationService.SignInError = null;
     }
 
     // The shown screens, the top one last.
@@ -32,14 +33,14 @@ public class MenuTests
         string.Join(" ", Regex.Matches(scene.Show(), @"^\[(\w+)\]", RegexOptions.Multiline).Select(match => match.Groups[1].Value));
 
     [Fact]
-    public void SignInRefusedThenRetried()
+    public void SignInFailedThenRetried()
     {
-        AuthenticationService.RefuseSignIn = true;
+        AuthenticationService.SignInError = new RequestFailedException("Network error");
         MenuScene scene = new MenuScene();
         Assert.Contains("\"Failed to connect\"\n  Retry_Btn \"Retry\"\n", scene.Show());
         Assert.Contains("Host_Btn \"Host a lobby\" [disabled]", scene.Show());
 
-        AuthenticationService.RefuseSignIn = false;
+        AuthenticationService.SignInError = null;
         scene.Do("click Retry_Btn");
         Assert.Contains("\"Connected\"\n  Retry_Btn \"Retry\" [hidden]", scene.Show());
         Assert.Contains("Host_Btn \"Host a lobby\"\n", scene.Show());

@@ -1,4 +1,5 @@
 using Unity.Services.Authentication;
+using Unity.Services.Core;
 using UnityEngine;
 
 public enum UGSConnectionStatus
@@ -22,7 +23,7 @@ public static class UGSAuthentication
             await AuthenticationService.Instance.SignInAnonymouslyAsync();
             connectionStatus = UGSConnectionStatus.Connected;
         }
-        catch (AuthenticationException e)
+        catch (RequestFailedException e)
         {
             Debug.LogError(e.Message);
             connectionStatus = UGSConnectionStatus.Failed;
