@@ -95,7 +95,8 @@ public class MenuScene
     public void Do(string command)
     {
         string[] words = command.Split(' ', 3);
-        VisualElement element = words.Length > 1 ? Find(words[1], words[0] == "click" && words.Length > 2 ? int.Parse(words[2]) : 1) : null;
+        int n = 1;
+        VisualElement element = words.Length > 1 && (words[0] != "click" || words.Length < 3 || int.TryParse(words[2], out n)) ? Find(words[1], n) : null;
         string text = words.Length > 2 ? words[2] : "";
         switch (words[0], element)
         {

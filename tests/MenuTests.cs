@@ -50,6 +50,8 @@ public class MenuTests
     public void MenuButtonsOpenTheirScreens()
     {
         MenuScene scene = new MenuScene();
+        scene.Do("click Options_Btn x");
+        Assert.Equal("ConnectionStatusUI MainMenuUI", Screens(scene));
         scene.Do("click Options_Btn");
         Assert.Equal("ConnectionStatusUI MainMenuUI OptionsUI", Screens(scene));
         scene.Do("click Return_Btn");
