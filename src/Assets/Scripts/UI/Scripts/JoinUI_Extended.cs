@@ -158,6 +158,7 @@ public class JoinUI_Extended : MonoBehaviour
 
     public void RefreshLobbies(List<Lobby> openLobbies)
     {
+        openLobbiesList.contentContainer.Clear();
         foreach (var lobby in openLobbies)
         {
             AddLobbyToOpenLobbies(lobby.Name, lobby.Players.Count(), lobby.MaxPlayers, lobby.HasPassword, lobby.LobbyCode);
@@ -279,6 +280,7 @@ public class JoinUI_Extended : MonoBehaviour
         if (selectedOpenLobby != null)
         {
             selectedOpenLobby.style.backgroundColor = Color.clear;
+            selectedOpenLobby = null;
         }
         selectedLobbyConnectButton.SetEnabled(false);
     }

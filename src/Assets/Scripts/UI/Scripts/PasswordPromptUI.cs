@@ -6,6 +6,7 @@ public class PasswordPromptUI : MenuPopUp
     private TextField passwordField;
     private Button connectButton;
     private JoinUI_Extended joinUI;
+    private string lobbyCode;
 
     protected override void OnEnable()
     {
@@ -16,6 +17,7 @@ public class PasswordPromptUI : MenuPopUp
         connectButton = root.Q<Button>("Connect_Btn");
 
         joinUI = GameObject.FindFirstObjectByType<JoinUI_Extended>();
+        lobbyCode = joinUI.selectedOpenLobby.Q<Label>("LobbyCode").text;
         connectButton.RegisterCallback<ClickEvent>(ConnectButtonClicked);
     }
 
@@ -27,7 +29,7 @@ public class PasswordPromptUI : MenuPopUp
     //Reads the typed password at the moment the button is clicked
     private void ConnectButtonClicked(ClickEvent clickEvent)
     {
-        joinUI.OnClick_ConnectToLobby(clickEvent, joinUI.GetClientLobbyInfo(joinUI.selectedOpenLobby.Q<Label>("LobbyCode").text, passwordField.text));
+        joinUI.OnClick_ConnectToLobby(clickEvent, joinUI.GetClientLobbyInfo(lobbyCode, passwordField.text));
     }
 
     protected override void ReturnToMenu(ClickEvent clickEvent)
