@@ -132,11 +132,11 @@ public class HostControl : MonoBehaviour
 
         int count = 0;
         //Going through all the games available,
-        foreach (var games in playerCountData.games[0].games)
+        foreach (var game in playerCountData.games[0].games)
         {
-            foreach (var Player in games.playersGuide.players)
+            foreach (var player in game.playersGuide.players)
             {
-                if (Player.controlType.Equals(PlayerPrefs.PlayerControlType.HUMAN))
+                if (player.controlType.Equals(PlayerPrefs.PlayerControlType.HUMAN))
                 {
                     count++;
                 }
